@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class checklistfriend : MonoBehaviour, IPointerDownHandler, IPointerUpHandler {
+
+	public code globals;
+
+    // Use this for initialization
+    void Start()
+    {
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+    public void OnPointerDown(PointerEventData eventData)
+    {
+  
+        globals.startfriendchecklist();
+    }
+
+    public void OnPointerUp(PointerEventData eventData)
+    {
+ 
+    }
+
+
+
+
+
+
+
+
+}
