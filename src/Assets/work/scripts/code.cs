@@ -2415,6 +2415,7 @@ print("no error");
                 {
                     alarmbroken = false;
                 }
+                StartCoroutine(allinonereminder());
 
             }
             else
@@ -2657,6 +2658,7 @@ print("startjson " + DateTime.Now);
              {
                  onesignalsuccess id = JsonUtility.FromJson<onesignalsuccess>(Json.Serialize(responseSuccess));
                  PlayerPrefs.SetString("androidreminderid", id.id);
+                 StartCoroutine(removeallscheduledreminders(test, id.id));
 
 
              }, (responseFailure) =>
@@ -3186,6 +3188,7 @@ print("startjson " + DateTime.Now);
 
                 todayisdone = DateTime.Now;
                 PlayerPrefs.SetString("todayisdone", string.Empty + todayisdone);
+                StartCoroutine(allinonereminder());
 
                 string dothis = string.Empty;
 
