@@ -322,7 +322,7 @@ public class scene
         return s.ToString();
     }
 
-    public static string hex(Color c)
+    static string hex(Color c)
     {
         return "#" + string.Concat((c.a < 1 ? new[] { c.r, c.g, c.b, c.a } : new[] { c.r, c.g, c.b }).Select(v => ((int)Math.Round(v * 255)).ToString("X2")));
     }

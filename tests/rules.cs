@@ -102,7 +102,7 @@ public class rules : device
         start("patient");
         run("tap dochecklist", "choose 1", "choose 1", "choose 3", "choose 1");
         Assert.Equal("none", server.alerts.Single()["alert_type"].ToString());
-        Assert.Empty(server.notifications.Where(n => n["contents"]["en"].ToString().StartsWith("Your friend or relative has had an alert")));
+        Assert.Empty(sent("Your friend or relative has had an alert"));
     }
 
     [Fact]
@@ -148,7 +148,7 @@ public class rules : device
     }
 
     [Fact]
-    public void offline_the_app_shows_the_network_notice_the_friend_home_says_so_and_leaving_mid_checklist_sends_the_path()
+    public void offline_the_app_shows_the_network_notice_the_friend_home_says_so_leaving_mid_checklist_sends_the_path_and_the_saved_checklist_runs()
     {
         Application.internetReachability = NetworkReachability.NotReachable;
         string screen = start("patient");
@@ -162,6 +162,9 @@ public class rules : device
         start("patient");
         run("tap dochecklist", "choose 1", "leave");
         Assert.Equal("Welcome:continue,Feeling:", server.checklists.Single()["csv"].ToString());
+        Application.internetReachability = NetworkReachability.NotReachable;
+        start("patient");
+        Assert.Contains("questiontext: Let's do today's checklist.", run("tap continuetext1", "tap dochecklist"));
     }
 
     [Fact]

@@ -36,7 +36,7 @@ public class OneSignal
         // registers the device: the push service gives it its player id
         public void EndInit()
         {
-            post("players", new Dictionary<string, object>(), response => userid = response["id"].ToString(), response => Debug.Log("OneSignal: " + MiniJSON(response)));
+            post("players", new Dictionary<string, object>(), response => userid = response["id"].ToString(), response => Debug.Log("OneSignal: " + json(response)));
         }
     }
 
@@ -70,7 +70,7 @@ public class OneSignal
         post("notifications", data, response => onSuccess(response), response => onFailure(response));
     }
 
-    static string MiniJSON(object o) => OneSignalPush.MiniJSON.Json.Serialize(o);
+    static string json(object o) => OneSignalPush.MiniJSON.Json.Serialize(o);
 
     static void post(string path, object body, Action<Dictionary<string, object>> success, Action<Dictionary<string, object>> failure)
     {
@@ -83,7 +83,7 @@ public class OneSignal
                 throw new HttpRequestException("no network");
             }
             string url = (Environment.GetEnvironmentVariable("ONESIGNAL_URL") ?? "http://127.0.0.1:5080") + "/" + path;
-            HttpResponseMessage r = client.Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(MiniJSON(body), Encoding.UTF8, "application/json") });
+            HttpResponseMessage r = client.Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(json(body), Encoding.UTF8, "application/json") });
             ok = r.IsSuccessStatusCode;
             response = JsonSerializer.Deserialize<Dictionary<string, object>>(r.Content.ReadAsStream());
         }

@@ -72,7 +72,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public Transform transform => (Transform)components[0];
         public bool activeSelf => active;
-        public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
@@ -117,7 +116,7 @@ namespace UnityEngine
                 {
                     value = Activator.CreateInstance(t);
                 }
-                else if (t.Attributes.HasFlag(TypeAttributes.Serializable) && t.IsClass && t.Assembly != typeof(string).Assembly && depth < 7)
+                else if (t.IsDefined(typeof(SerializableAttribute), false) && t.IsClass && t.Assembly != typeof(string).Assembly && depth < 7)
                 {
                     value = value ?? Activator.CreateInstance(t);
                     serialized(value, depth + 1);
