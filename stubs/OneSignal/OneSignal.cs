@@ -78,10 +78,6 @@ public class OneSignal
         bool ok = false;
         try
         {
-            if (Application.internetReachability == NetworkReachability.NotReachable)
-            {
-                throw new HttpRequestException("no network");
-            }
             string url = (Environment.GetEnvironmentVariable("ONESIGNAL_URL") ?? "http://127.0.0.1:5080") + "/" + path;
             HttpResponseMessage r = client.Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(json(body), Encoding.UTF8, "application/json") });
             ok = r.IsSuccessStatusCode;

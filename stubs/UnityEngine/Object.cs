@@ -15,7 +15,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             var map = new Dictionary<Object, Object>();
-            GameObject source = original as GameObject ?? (original as Component).gameObject;
+            var source = original as GameObject;
             GameObject copy = GameObject.copy(source, map);
             foreach (var pair in map)
             {
@@ -38,14 +38,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (obj is GameObject g)
-            {
-                g.transform.detach();
-            }
-            else if (obj is Component c)
-            {
-                c.gameObject.components.Remove(c);
-            }
+            ((GameObject)obj).transform.detach();
         }
     }
 

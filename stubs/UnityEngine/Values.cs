@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: the value types the app's scripts use.
 using System;
 using System.Globalization;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -60,15 +59,11 @@ namespace UnityEngine
 
     public static class ColorUtility
     {
-        // "#RGB", "#RGBA", "#RRGGBB" or "#RRGGBBAA"
+        // "#RRGGBB" or "#RRGGBBAA"
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = default;
             string h = htmlString != null && htmlString.StartsWith("#") ? htmlString.Substring(1) : string.Empty;
-            if (h.Length == 3 || h.Length == 4)
-            {
-                h = string.Concat(h.Select(c => new string(c, 2)));
-            }
             if ((h.Length != 6 && h.Length != 8) || !uint.TryParse(h, NumberStyles.HexNumber, null, out uint v))
             {
                 return false;
