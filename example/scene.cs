@@ -204,7 +204,7 @@ public class scene
         {
             Player.frame();
         }
-        while ((Player.busy || ++frames < 2) && frames < 100);
+        while ((++frames < 2 || Player.busy) && frames < 100);
     }
 
     public string run(string line)

@@ -170,6 +170,8 @@ public class jobs : device
         Assert.Contains("qbox1: answer 4", run("answer 2 4"));
         run("answer 1 2", "comment easy to use", "tap qsubmit");
         Assert.Equal("2,4,0,easy to use", server.feedback.Single()["quest"].ToString());
+        run("answer 3 5", "tap qsubmit");
+        Assert.Equal("2,4,5,easy to use", server.feedback.Last()["quest"].ToString());
     }
 
     [Fact]

@@ -175,6 +175,8 @@ public class rules : device
         string screen = run("tap qcancel", "tap feedbackbutton");
         Assert.DoesNotContain("answer", screen);
         Assert.DoesNotContain("theirfeedback", screen);
+        run("answer 2 4", "tap qsubmit");
+        Assert.Equal("0,4,0,no comments", server.feedback.Single()["quest"].ToString());
         run("tap qcancel");
         Assert.DoesNotContain("questcanvas", run("focus"));
         PlayerPrefs.SetString("questiontime", DateTime.Now.AddMinutes(-1).ToString());

@@ -348,6 +348,10 @@ public Transform checklistforparenting;
             qb.transform.GetComponent<Image>().color = new Color(1, 1, 1);
             qb.transform.GetChild(0).GetComponent<Text>().color = new Color((218f / 255f), (43f / 255f), (131f / 255f));
         }
+        for (int a = 0; a < myanswers.Count; a++)
+        {
+            myanswers[a] = 0;
+        }
 
         theirfeedback.text = string.Empty;
         theirfeedback.transform.parent.GetComponent<InputField>().text = string.Empty;
@@ -939,6 +943,7 @@ data.access_key = string.Empty + PlayerPrefs.GetString("5digitcode");
 
 
 
+		feedbackstring = string.Empty;
 		foreach(int a in myanswers)
 			{
 				feedbackstring = feedbackstring + a + ",";
