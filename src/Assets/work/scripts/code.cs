@@ -3207,22 +3207,22 @@ print("startjson " + DateTime.Now);
                 {
                     dothis = "none";
                     endimage.SetActive(true);
-                    bgimage.color = new Color(94f / 255, 160f / 255, 76f / 255);
+                    bgimage.color = greencolor;
                 }
                 else if (card.alert_type == "amber_alert")
                 {
                     dothis = "amber";
-                    bgimage.color = new Color(215f/255, 141f/255, 35f/255);
+                    bgimage.color = ambercolor;
                 }
                 else if (card.alert_type == "red_alert")
                 {
                     dothis = "red";
-                    bgimage.color = new Color(205f/255, 57f/255, 11f/255);
+                    bgimage.color = redcolor;
                 }
                 else if (card.alert_type == "major_alert")
                 {
                     dothis = "major";
-                    bgimage.color = new Color(195f/255, 47f/255, 47f/255);
+                    bgimage.color = majorcolor;
                 }
 
                 if (Application.internetReachability == NetworkReachability.NotReachable)
