@@ -505,8 +505,7 @@ public Transform checklistforparenting;
 
     void Start()
     {
-		string versionstring = string.Empty + versiontext.text;
-		versionfloat = float.Parse(versionstring);
+		versionfloat = float.Parse(versiontext.text);
 		print("VERSIOOOOOOOOOON" + versionfloat);
 		
         StartCoroutine(justcheckifbuddyexists());
@@ -554,7 +553,7 @@ public Transform checklistforparenting;
 
         ypos = Screen.height / 2;
         phonescreenratio = Screen.width / 750f;
-		screenwidthoverheight = (float)Screen.width*1f / (float)Screen.height;
+		screenwidthoverheight = (float)Screen.width / Screen.height;
 		if(screenwidthoverheight > 0.47f)
 		{
             foreach (GameObject g in moveup)
@@ -2656,7 +2655,7 @@ print("startjson " + DateTime.Now);
             };
 
             notification["include_player_ids"] = new List<string>() { test };
-            notification["send_after"] = alarmtime.ToUniversalTime().AddSeconds(0).ToString("U");
+            notification["send_after"] = alarmtime.ToUniversalTime().ToString("U");
 
 
             OneSignal.PostNotification(notification, (responseSuccess) =>
@@ -2693,7 +2692,7 @@ print("startjson " + DateTime.Now);
             };
 
             notification["include_player_ids"] = new List<string>() { test };
-            notification["send_after"] = alarmtime.ToUniversalTime().AddSeconds(0).ToString("U");
+            notification["send_after"] = alarmtime.ToUniversalTime().ToString("U");
 
             OneSignal.PostNotification(notification, (responseSuccess) =>
              {
@@ -2929,7 +2928,7 @@ print("startjson " + DateTime.Now);
 			print("ipone4");
 			choiceinstance.transform.localScale = new Vector3(choiceinstance.transform.localScale.x, choiceinstance.transform.localScale.y * 0.85f, choiceinstance.transform.localScale.z);
 		}
-        choiceinstance.transform.position = new Vector3(Screen.width / 2, buttonypos, Screen.width * 0);
+        choiceinstance.transform.position = new Vector3(Screen.width / 2, buttonypos, 0);
 	}
     private void createbutton(float buttonypos, string label, string buttontype, string linktoid)
     {
@@ -2953,14 +2952,14 @@ print("startjson " + DateTime.Now);
         choiceinstance.GetComponent<buttonpress>().phonenum = label;
         choiceinstance.GetComponent<buttonpress>().label.color = bgimage.color;
         choiceinstance.transform.parent = checklistforparenting;
-        choiceinstance.transform.localScale = choiceinstance.transform.localScale * phonescreenratio; ;
+        choiceinstance.transform.localScale = choiceinstance.transform.localScale * phonescreenratio;
         if (screenwidthoverheight > 0.6f)
 		{
 			print("ipone4");
 			choiceinstance.transform.localScale = new Vector3(choiceinstance.transform.localScale.x, choiceinstance.transform.localScale.y*0.85f, choiceinstance.transform.localScale.z);
 		}
         
-        choiceinstance.transform.position = new Vector3(Screen.width / 2, buttonypos, Screen.width * 0);
+        choiceinstance.transform.position = new Vector3(Screen.width / 2, buttonypos, 0);
     }
 
     private void populatebuttons(localcards card)
