@@ -102,7 +102,7 @@ public class jsonsendbuddyonesignal
 }
 
 [Serializable]
-public class mystuff
+public class alertstuff
 {
     public string access_key;
     public string timestamp;

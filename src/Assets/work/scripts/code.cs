@@ -891,14 +891,14 @@ public Transform checklistforparenting;
         }
     }
 
-    IEnumerator UploadQFile(string alert, DateTime alertstamp, string thecardid)
+    IEnumerator sendalert(string alert, DateTime alertstamp, string thecardid)
     {
        
            
 
         print("SENDING");
 
-        mystuff data = new mystuff();
+        alertstuff data = new alertstuff();
 
 data.access_key = string.Empty + PlayerPrefs.GetString("5digitcode");
         data.timestamp = string.Empty + alertstamp;
@@ -1515,24 +1515,24 @@ UnityWebRequest www = UnityWebRequest.Put("https://checklist-cms.example/cms/app
 
     public void openquestions()
     {
-        int boo = 1;
+        int questionnum = 1;
         foreach (localquest q in questcontents.questions)
         {
-            print(questboxforparenting.GetChild(boo + 5).name);
+            print(questboxforparenting.GetChild(questionnum + 5).name);
             print(q.question_en);
             if (lang == "welsh")
             {
-                questboxforparenting.GetChild(boo + 5).transform.GetChild(0).GetChild(0).GetComponent<Text>().text = q.question_cy;
-                questboxforparenting.GetChild(boo + 5).transform.GetChild(0).GetChild(1).GetComponent<Text>().text = q.metric_cy;
+                questboxforparenting.GetChild(questionnum + 5).transform.GetChild(0).GetChild(0).GetComponent<Text>().text = q.question_cy;
+                questboxforparenting.GetChild(questionnum + 5).transform.GetChild(0).GetChild(1).GetComponent<Text>().text = q.metric_cy;
 
             }
             else
             {
-                questboxforparenting.GetChild(boo + 5).transform.GetChild(0).GetChild(0).GetComponent<Text>().text = q.question_en;
-                questboxforparenting.GetChild(boo + 5).transform.GetChild(0).GetChild(1).GetComponent<Text>().text = q.metric_en;
+                questboxforparenting.GetChild(questionnum + 5).transform.GetChild(0).GetChild(0).GetComponent<Text>().text = q.question_en;
+                questboxforparenting.GetChild(questionnum + 5).transform.GetChild(0).GetChild(1).GetComponent<Text>().text = q.metric_en;
 
             }
-            boo++;
+            questionnum++;
         }
         if (lang == "welsh")
         {
@@ -2581,7 +2581,7 @@ print("startjson " + DateTime.Now);
                 }
                 if (PlayerPrefs.HasKey("alertbacklog"))
                 {
-                    coroutine = UploadQFile(PlayerPrefs.GetString("alertbacklog"), Convert.ToDateTime(PlayerPrefs.GetString("stampbacklog")), PlayerPrefs.GetString("thecardid"));
+                    coroutine = sendalert(PlayerPrefs.GetString("alertbacklog"), Convert.ToDateTime(PlayerPrefs.GetString("stampbacklog")), PlayerPrefs.GetString("thecardid"));
                     StartCoroutine(coroutine);
                 }
                 if (idEntered() && !checklisttoshrink.gameObject.activeSelf)
@@ -2614,14 +2614,14 @@ print("startjson " + DateTime.Now);
             {
                 PlayerPrefs.DeleteKey("buddyalertbacklog");
             }
-            string test = PlayerPrefs.GetString("otheronesignal");
+            string playerid = PlayerPrefs.GetString("otheronesignal");
 
                 Dictionary<string, object> notification = new Dictionary<string, object>();
 
                 notification["contents"] = new Dictionary<string, string>() {
                             {"en", alertstring}
                         };
-                notification["include_player_ids"] = new List<string>() { test };
+                notification["include_player_ids"] = new List<string>() { playerid };
                 notification["send_after"] = System.DateTime.Now.ToUniversalTime().AddSeconds(1).ToString("U");
 
                 OneSignal.PostNotification(notification, (responseSuccess) =>
@@ -2646,7 +2646,7 @@ print("startjson " + DateTime.Now);
         }
         else
         {
-            string test = PlayerPrefs.GetString("thisonesignal");
+            string playerid = PlayerPrefs.GetString("thisonesignal");
 
             Dictionary<string, object> notification = new Dictionary<string, object>();
 
@@ -2654,7 +2654,7 @@ print("startjson " + DateTime.Now);
                             {"en", localremindertext}
             };
 
-            notification["include_player_ids"] = new List<string>() { test };
+            notification["include_player_ids"] = new List<string>() { playerid };
             notification["send_after"] = alarmtime.ToUniversalTime().ToString("U");
 
 
@@ -2662,7 +2662,7 @@ print("startjson " + DateTime.Now);
              {
                  onesignalsuccess id = JsonUtility.FromJson<onesignalsuccess>(Json.Serialize(responseSuccess));
                  PlayerPrefs.SetString("androidreminderid", id.id);
-                 StartCoroutine(removeallscheduledreminders(test, id.id));
+                 StartCoroutine(removeallscheduledreminders(playerid, id.id));
 
 
              }, (responseFailure) =>
@@ -2684,14 +2684,14 @@ print("startjson " + DateTime.Now);
         {
             print("newone signal reminder:" + alertstring);
 
-            string test = PlayerPrefs.GetString("otheronesignal");
+            string playerid = PlayerPrefs.GetString("otheronesignal");
             Dictionary<string, object> notification = new Dictionary<string, object>();
 
             notification["contents"] = new Dictionary<string, string>() {
                             {"en", alertstring}
             };
 
-            notification["include_player_ids"] = new List<string>() { test };
+            notification["include_player_ids"] = new List<string>() { playerid };
             notification["send_after"] = alarmtime.ToUniversalTime().ToString("U");
 
             OneSignal.PostNotification(notification, (responseSuccess) =>
@@ -3194,7 +3194,7 @@ print("startjson " + DateTime.Now);
                 PlayerPrefs.SetString("todayisdone", string.Empty + todayisdone);
                 StartCoroutine(allinonereminder());
 
-                string dothis = string.Empty;
+                string alerttype = string.Empty;
 
 
                 patientpath = card.alert_type + "," + patientpath + card.alert_type + ":";
@@ -3204,36 +3204,36 @@ print("startjson " + DateTime.Now);
                 infobutton.SetActive(false);
                 if (card.alert_type == "no_alert")
                 {
-                    dothis = "none";
+                    alerttype = "none";
                     endimage.SetActive(true);
                     bgimage.color = greencolor;
                 }
                 else if (card.alert_type == "amber_alert")
                 {
-                    dothis = "amber";
+                    alerttype = "amber";
                     bgimage.color = ambercolor;
                 }
                 else if (card.alert_type == "red_alert")
                 {
-                    dothis = "red";
+                    alerttype = "red";
                     bgimage.color = redcolor;
                 }
                 else if (card.alert_type == "major_alert")
                 {
-                    dothis = "major";
+                    alerttype = "major";
                     bgimage.color = majorcolor;
                 }
 
                 if (Application.internetReachability == NetworkReachability.NotReachable)
                 {
                     //NO INTERNET CONNECTION
-                    offlinecmsalert(dothis, DateTime.Now, backbuttoncard[backbuttoncard.Count - 1].overall_card_id);
+                    offlinecmsalert(alerttype, DateTime.Now, backbuttoncard[backbuttoncard.Count - 1].overall_card_id);
                 }
                 else
                 {
                     print("RIDDLE***********************");
                     print(DateTime.Now);
-                    coroutine = UploadQFile(dothis, DateTime.Now, backbuttoncard[backbuttoncard.Count - 1].overall_card_id);
+                    coroutine = sendalert(alerttype, DateTime.Now, backbuttoncard[backbuttoncard.Count - 1].overall_card_id);
                     StartCoroutine(coroutine);
                 }
                 if (lang == "english")
